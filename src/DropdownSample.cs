@@ -1,0 +1,25 @@
+using TMPro;
+using UnityEngine;
+
+public class DropdownSample : MonoBehaviour
+{
+    [SerializeField]
+    private TextMeshProUGUI text;
+
+    [SerializeField]
+    private TMP_Dropdown dropdownWithoutPlaceholder;
+
+    [SerializeField]
+    private TMP_Dropdown dropdownWithPlaceholder;
+
+    public void OnButtonClick()
+    {
+        // Only the placeholder dropdown is checked; a negative value shows the error instead of
+        // both values.
+        text.text = (dropdownWithPlaceholder.value > -1)
+            ? "Selected values:\n"
+              + dropdownWithoutPlaceholder.value.ToString()
+              + " - " + dropdownWithPlaceholder.value.ToString()
+            : "Error: Please make a selection";
+    }
+}
