@@ -9,7 +9,8 @@ public enum CarPartType
     FRWheel,
     FLWheel,
     RRWheel,
-    RLWheel
+    RLWheel,
+    WheelSet
 }
 
 [System.Serializable]

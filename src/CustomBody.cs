@@ -211,8 +211,8 @@ public class CustomBody : MonoBehaviour
         wasMoving = isMoving;
 
         /*Apply Forces*/
-        ForceGravity();
         ForceThrust(dt);
+        ForceGravity();
         // Below 0.01 m/s the velocity direction is undefined (normalizing near zero), so
         // speed-dependent and direction-opposing forces are skipped.
         if (linearVelocity.sqrMagnitude > 0.0001f)

@@ -62,8 +62,8 @@ public class RaceManager : MonoBehaviour
 
     void Awake()
     {
-        // The first instance survives scene loads. Any later copy destroys itself and skips the
-        // rest of Awake.
+        // Each race scene has its own instance. Any later copy in the same scene destroys itself
+        // and skips the rest of Awake.
         if (instance != null && instance != this)
         {
             Destroy(gameObject);
@@ -71,8 +71,6 @@ public class RaceManager : MonoBehaviour
         }
 
         instance = this;
-
-        DontDestroyOnLoad(gameObject);
 
         falseStart = false;
     }
