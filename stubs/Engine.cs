@@ -50,7 +50,6 @@ namespace UnityEngine
         public static float deltaTime => PlayerLoop.FrameTime;
         public static float unscaledDeltaTime => PlayerLoop.FrameTime;
         public static float fixedDeltaTime => 0.02f;
-        public static int frameCount => PlayerLoop.frameCount;
     }
 
     public enum KeyCode
@@ -68,7 +67,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Console.Error.WriteLine(message);
         public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.Error.WriteLine(exception);
@@ -172,7 +170,6 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
 
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
     }
 
     public class AudioSource : Behaviour

@@ -43,8 +43,6 @@ namespace UnityEngine
         [NonSerialized] internal bool asset;
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -157,22 +155,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        private bool enabledField = true;
-
-        public bool enabled
-        {
-            get => enabledField;
-            set
-            {
-                if (value != enabledField)
-                {
-                    enabledField = value;
-                    PlayerLoop.EnabledChanged(this);
-                }
-            }
-        }
-
-        public bool isActiveAndEnabled => enabledField && gameObject.activeInHierarchy;
+        public bool isActiveAndEnabled => gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -236,8 +219,6 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(rotation) * (point - position);
             return new Vector3(local.x / scale.x, local.y / scale.y, local.z / scale.z);
         }
-
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {

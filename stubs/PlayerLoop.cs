@@ -284,18 +284,6 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component component) => Wake(component);
 
-        internal static void EnabledChanged(Behaviour behaviour)
-        {
-            if (behaviour.enabled)
-            {
-                Wake(behaviour);
-            }
-            else if (behaviour is MonoBehaviour mono)
-            {
-                Disable(mono);
-            }
-        }
-
         internal static void ActivationChanged(GameObject obj, bool active)
         {
             if (holdMessages > 0 || obj.IsAsset)
