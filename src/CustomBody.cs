@@ -372,7 +372,9 @@ public class CustomBody : MonoBehaviour
 
         UpdatePhaseSplit(T);
 
-        if (cartridgeLiquidMass > 1e-8f)
+        // The cooling follows the phase the step drew its outflow from, even if the last liquid
+        // boiled off during it.
+        if (hasLiquid)
         {
             // Evaporation cools the liquid-filled cartridge: the 0.018 m diameter and 0.000254 m2
             // area feed convection, and 48.5 J/K is the lumped heat capacity.
@@ -1025,7 +1027,8 @@ public class CustomBody : MonoBehaviour
 
         if (ChartManager.instance != null)
         {
-            ChartManager.instance.timeOfLastValue = remainder;
+            // A sample taken in this very step is a regular one and covers a full interval.
+            ChartManager.instance.timeOfLastValue = remainder > 0.0001f ? remainder : 0.2f;
         }
 
         // The last moving speed is charted here only if the car was still moving when the race

@@ -37,8 +37,8 @@ public class EndObjectScript : MonoBehaviour
                     LightsManager.instance.endRaceLightLane2.gameObject.SetActive(true);
                 }
 
-                // Set velocity z 0
-                racer.rb.linearVelocity.z = 0;
+                // Stop the car
+                racer.rb.linearVelocity = Vector3.zero;
 
                 // End Race
                 racer.rb.EndRace();

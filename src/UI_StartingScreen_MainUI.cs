@@ -46,6 +46,7 @@ public class UI_StartingScreen_MainUI : MonoBehaviour
         // make it so we start on the main menu panel and not the others for now
         currentOpenMenu = startScreen;
         StartCoroutine(FadeIn());
+        introDone = RaceSettingsManager.instance.introPlayed;
 
         //if we havent played the intro yet, we play it.
         if (RaceSettingsManager.instance.introPlayed == false)

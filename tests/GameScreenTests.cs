@@ -305,6 +305,44 @@ public class GameScreenTests : GameTest
     }
 
     [Fact]
+    public void ChartDrawsAFinishOnASampleAFullSpacingAfterTheDotBefore()
+    {
+        StartFromCreator(new[] { "click Body2Item" }, "set TemperatureDropdown 0", "set PerfectRunToggle true");
+        LaunchAfterGreen();
+        Results();
+        Assert.Equal("1.220", Racer.rb.raceTime.ToString("F3"));
+        List<RectTransform> dots = Dots;
+        Assert.Equal(47f, dots[^1].anchoredPosition.x - dots[^2].anchoredPosition.x, 3);
+    }
+
+    [Fact]
+    public void CartridgeStaysAboveAbsoluteZeroInAPerfectRunAtFifteenDegrees()
+    {
+        StartPerfectRace("set TemperatureDropdown 0");
+        LaunchAfterGreen();
+        CustomBody body = Racer.rb;
+        float coldest = body.T;
+        WaitUntil(() =>
+        {
+            coldest = Math.Min(coldest, body.T);
+            return !body.raceRunning;
+        }, 5f);
+        Assert.True(coldest > -273.15f, $"T fell to {coldest}");
+    }
+
+    [Fact]
+    public void ResultsShowForACarWhoseLiftExceedsItsWeight()
+    {
+        string[] liftingCar = { "click Body2Item", "click FrontWingTab", "wait 0.6", "click FrontWing5Item", "click RearWingTab", "wait 0.6", "click RearWing2Item" };
+        StartFromCreator(liftingCar, "set TemperatureDropdown 10", "set PerfectRunToggle true");
+        LaunchAfterGreen();
+        Results();
+        Assert.Equal($"Race Time: <color=#8B0000>{Racer.rb.raceTime:F3}s</color>", Text("RaceTimeText"));
+        Assert.StartsWith("Peak Velocity: <color=#8B0000>", Text("PeakVelocityText"));
+        Assert.StartsWith("Average Velocity: <color=#8B0000>", Text("AverageVelocityText"));
+    }
+
+    [Fact]
     public void ContinueResetAndExitFollowTheRunsLeft()
     {
         StartPerfectRace("set RunsDropdown 1");

@@ -27,6 +27,22 @@ public class StartingScreenTests : GameTest
     }
 
     [Fact]
+    public void ClicksSoundOnceTheIntroIsDoneAndAgainAfterARace()
+    {
+        Start("Starting Screen");
+        Do("wait 0.6", "click StartButton", "wait 7", "click CarCreatorNext", "wait 0.3");
+        AudioSource sfx = Get<AudioSource>("SFXSource");
+        Assert.Equal(new[] { "Click" }, sfx.played.ConvertAll(clip => clip.name));
+
+        Do("set CinematicToggle false", "click StartRaceButton", "wait 8", "key", "wait 1.5", "key");
+        WaitUntil(() => Find("Results") != null);
+        Do("click ExitButton", "wait 0.6");
+        int clicks = sfx.played.Count;
+        Do("click SettingsButton");
+        Assert.Equal("Click", sfx.played[clicks].name);
+    }
+
+    [Fact]
     public void FadeInHoldsTheButtonsForHalfASecond()
     {
         Start("Starting Screen");
