@@ -166,6 +166,7 @@ public class CarLoader : MonoBehaviour
 
         SnapBodyStandToCarStand(currentBody.transform);
         CacheMounts();
+        CaptureTemplateParts();
 
         // A kept part whose mount the new body lacks is destroyed instead of left loose in the
         // scene.
@@ -175,6 +176,12 @@ public class CarLoader : MonoBehaviour
             {
                 Destroy(entry.Value);
                 continue;
+            }
+
+            // A kept part takes the place of the part that came with the new body.
+            if (installedParts.TryGetValue(entry.Key, out GameObject templatePart))
+            {
+                Destroy(templatePart);
             }
 
             AttachPartToMount(entry.Value, mount, Vector3.zero);

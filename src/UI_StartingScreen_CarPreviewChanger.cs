@@ -192,6 +192,7 @@ public class UI_StartingScreen_CarPreviewChanger : MonoBehaviour
         installedParts.Clear();
 
         CacheMounts();
+        CaptureTemplateParts();
 
         foreach (KeyValuePair<CarPartType, GameObject> kvp in detachedParts)
         {
@@ -202,6 +203,14 @@ public class UI_StartingScreen_CarPreviewChanger : MonoBehaviour
                 // A part whose mount does not exist on the new body is discarded.
                 Destroy(kvp.Value);
                 continue;
+            }
+
+            // A carried-over part takes the place of the part that came with the new body.
+            GameObject templatePart;
+
+            if (installedParts.TryGetValue(kvp.Key, out templatePart))
+            {
+                Destroy(templatePart);
             }
 
             // Carried-over parts are re-attached with zero extra rotation, so any rotation offset

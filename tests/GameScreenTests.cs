@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -71,6 +72,9 @@ public class GameScreenTests : GameTest
     public void CarIsBuiltFromTheSavedPartsAndColour()
     {
         StartFromCreator(new[] { "click Body4Item", "click FrontWingTab", "wait 0.6", "click FrontWing3Item", "click WheelsTab", "wait 0.6", "click Wheels2Item", "click ColorTab", "wait 0.6", "click BlueSlot" });
+        WaitUntil(() => Active("Car"));
+        List<GameObject> bodies = (List<GameObject>)typeof(CarLoader).GetField("bodyPrefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Get<CarLoader>("Car"));
+        new GameObject("FrontWing2").transform.SetParent(bodies[3].transform.Find("FWing"), false);
         Do("wait 0.1");
         Transform body = Assert.Single(Find("Car").transform.Find("Stand").Cast<Transform>());
         Assert.Equal("Body4", body.name);

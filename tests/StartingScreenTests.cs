@@ -172,7 +172,9 @@ public class StartingScreenTests : GameTest
     public void ChosenPartsGoOnThePreviewAndAreSaved()
     {
         Start("Starting Screen");
-        Do("wait 0.6", "click StartButton", "wait 0.3", "click Body3Item", "wait 0.1");
+        Do("wait 0.6", "click StartButton", "wait 0.3");
+        new GameObject("FrontWing2").transform.SetParent(Get<UI_StartingScreen_CarItemChanger>("Body3Item").partPrefab.transform.Find("FWing"), false);
+        Do("click Body3Item", "wait 0.1");
         Transform body = Find("CarPreview").transform.GetChild(0).GetChild(0);
         Assert.Equal("Body3", body.name);
         Assert.Equal("FrontWing1", body.Find("FWing").GetChild(0).name);
