@@ -35,6 +35,7 @@ public class CalculatingNumbers : MonoBehaviour
         if(racer.reactionTime > 0 && shouldDoReaction)
         {
             reaction1.text = "Reaction Time\n" + racer.reactionTime.ToString("F3") + "s";
+            reaction2.text = reaction1.text;
             shouldDoReaction = false;
         }
         if(racer.raceFinished && shouldDoRace)
@@ -42,6 +43,8 @@ public class CalculatingNumbers : MonoBehaviour
             race1.text = "Race Time\n" + racer.raceTime.ToString("F3") + "s";
             // Total is reaction plus race, e.g. 0.250 + 9.875 = 10.125s.
             total1.text = "Total Time\n" + (racer.reactionTime + racer.raceTime).ToString("F3") + "s";
+            race2.text = race1.text;
+            total2.text = total1.text;
             shouldDoRace = false;
         }
     }

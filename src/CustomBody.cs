@@ -606,7 +606,7 @@ public class CustomBody : MonoBehaviour
 
         // Grashof number for a horizontal cylinder, using 1/T_film as the expansion coefficient.
         // It is taken to be zero when the wall temperature equals room temperature.
-        float Grd = 1 / TfilmK * Mathf.Abs(TwallC - TfC) * 9.81f * Mathf.Pow((diameterM), 3) / (mfLocal * vfLocal);
+        float Grd = 1 / TfilmK * Mathf.Abs(TwallC - TfC) * 9.81f * Mathf.Pow((diameterM), 3) / (mfLocal * mfLocal);
         // The Churchill-Chu correlation gives the Nusselt number; the result is already multiplied
         // by k/D, so it returns h in W/m2K.
         float Nud = Mathf.Pow(0.6f + 0.387f * Mathf.Pow(Grd * Prfl, 1f / 6) / Mathf.Pow(1 + Mathf.Pow(0.559f / Prfl, 9f / 16), 8f / 27), 2f) * kfLocal / (diameterM);

@@ -24,6 +24,12 @@ public class EndObjectScript : MonoBehaviour
             {
                 RacerScript racer = collider.GetComponentInParent<RacerScript>();
 
+                // A racer that has already finished is not finished again.
+                if (racer.raceFinished)
+                {
+                    continue;
+                }
+
                 //Stop race
                 racer.FinishRace();
 

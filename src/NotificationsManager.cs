@@ -80,7 +80,7 @@ public class NotificationsManager : MonoBehaviour
 
         // The time is printed with three decimals, so 0.2346 becomes 0.235s. TextMeshPro renders
         // the colour tag as rich text.
-        string message = LanguageManager.Instance.isGreek ? $"Αντίδραση: <color=#FFFF00>{seconds:0.000}s</color>" : $"Reaction: <color=#FFFF00>{seconds:0.000}s</color>";
+        string message = LanguageManager.Instance != null && LanguageManager.Instance.isGreek ? $"Αντίδραση: <color=#FFFF00>{seconds:0.000}s</color>" : $"Reaction: <color=#FFFF00>{seconds:0.000}s</color>";
 
         instance.Enqueue(message, NotificationType.Custom);
     }
@@ -89,7 +89,7 @@ public class NotificationsManager : MonoBehaviour
     {
         if (instance == null) return;
 
-        string message = LanguageManager.Instance.isGreek ? $"Χρόνος αγώνα: <color=#00FFFF>{seconds:0.000}s</color>" : $"Race time: <color=#00FFFF>{seconds:0.000}s</color>";
+        string message = LanguageManager.Instance != null && LanguageManager.Instance.isGreek ? $"Χρόνος αγώνα: <color=#00FFFF>{seconds:0.000}s</color>" : $"Race time: <color=#00FFFF>{seconds:0.000}s</color>";
 
         instance.Enqueue(message, NotificationType.Custom);
     }
@@ -98,7 +98,7 @@ public class NotificationsManager : MonoBehaviour
     {
         if (instance == null) return;
 
-        string message = LanguageManager.Instance.isGreek ? $"Συνολικός χρόνος: <color=#FFAA00>{seconds:0.000}s</color>" : $"Total time: <color=#FFAA00>{seconds:0.000}s</color>";
+        string message = LanguageManager.Instance != null && LanguageManager.Instance.isGreek ? $"Συνολικός χρόνος: <color=#FFAA00>{seconds:0.000}s</color>" : $"Total time: <color=#FFAA00>{seconds:0.000}s</color>";
 
         instance.Enqueue(message, NotificationType.Custom);
     }
@@ -164,7 +164,8 @@ public class NotificationsManager : MonoBehaviour
             if (item == null) continue;
 
             float targetY = GetYForIndex(i);
-            item.MoveTo(new Vector2(-rightMargin, targetY), rearrangeDuration);
+            // Items spawned in this batch keep sliding in over slideInDuration.
+            item.MoveTo(new Vector2(-rightMargin, targetY), spawned.Contains(item) ? slideInDuration : rearrangeDuration);
         }
     }
 

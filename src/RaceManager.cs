@@ -111,7 +111,7 @@ public class RaceManager : MonoBehaviour
         messagePanel.SetActive(true);
         // The language is read when the prompt is shown, and the result overwrites the value set
         // in the Inspector.
-        if (LanguageManager.Instance.isGreek)
+        if (LanguageManager.Instance != null && LanguageManager.Instance.isGreek)
         {
             firstMessage = "Πατήστε οποιοδήποτε κουμπί για να ξεκινήσετε...";
         }
@@ -126,7 +126,7 @@ public class RaceManager : MonoBehaviour
 
     System.Collections.IEnumerator ContinueRaceIntro()
     {
-        if (LanguageManager.Instance.isGreek)
+        if (LanguageManager.Instance != null && LanguageManager.Instance.isGreek)
         {
             secondMessage = "Ετοιμαστείτε!";
         }

@@ -67,7 +67,7 @@ public class RacerScript : MonoBehaviour
 
                 string message;
 
-                if (LanguageManager.Instance.isGreek)
+                if (LanguageManager.Instance != null && LanguageManager.Instance.isGreek)
                 {
                     message = "Έκανες άκυρη εκκίνηση";
                 }

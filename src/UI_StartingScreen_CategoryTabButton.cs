@@ -37,7 +37,7 @@ public class UI_StartingScreen_CategoryTabButton : MonoBehaviour, IPointerEnterH
         backgroundImage = GetComponentInChildren<Image>();
         if (labelGraphic == null)
         {
-            labelGraphic = GetComponentInChildren<Graphic>();
+            labelGraphic = System.Array.Find(GetComponentsInChildren<Graphic>(true), graphic => graphic != backgroundImage);
         }
     }
 
@@ -91,6 +91,13 @@ public class UI_StartingScreen_CategoryTabButton : MonoBehaviour, IPointerEnterH
         isSelected = selected;
         if (instant)
         {
+            // A fade still running would otherwise override the state set here.
+            if (fadeRoutine != null)
+            {
+                StopCoroutine(fadeRoutine);
+                fadeRoutine = null;
+            }
+
             ApplyVisualsImmediate(isHovered || isSelected);
             SetItemListVisibleImmediate(isSelected);
             return;

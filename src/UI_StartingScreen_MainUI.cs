@@ -59,9 +59,8 @@ public class UI_StartingScreen_MainUI : MonoBehaviour
 
     private void Update()
     {
-        // GetKey is true every frame while a button is held, so the sound repeats each frame
-        // during the hold.
-        if(Input.GetKey(KeyCode.Mouse0) || Input.GetKey(KeyCode.Mouse1))
+        // GetKeyDown is true only in the frame a button goes down, so a held button sounds once.
+        if(Input.GetKeyDown(KeyCode.Mouse0) || Input.GetKeyDown(KeyCode.Mouse1))
         {
             if (introDone)
             {
@@ -128,10 +127,8 @@ public class UI_StartingScreen_MainUI : MonoBehaviour
         RaceSettingsManager.instance.SaveValues(temperatureObject, humidityObject, perfectRunObject, amountOfRunsObject, cinematicEntranceObject, body);
 
         blackScreen.gameObject.SetActive(true);
+        // The race scene loads once the fade to black has finished.
         StartCoroutine(FadeOut());
-        // LoadScene is not async, so the scene swap happens before the fade coroutine can show
-        // much.
-        SceneManager.LoadScene("Game Screen");
     }
 
     // code to make the panels transition to eachother
@@ -254,5 +251,6 @@ public class UI_StartingScreen_MainUI : MonoBehaviour
 
         c.a = 1f;
         blackScreen.color = c;
+        SceneManager.LoadScene("Game Screen");
     }
 }

@@ -62,7 +62,7 @@ namespace UnityEngine
     public static class Input
     {
         public static bool anyKeyDown => PlayerLoop.keyDown || PlayerLoop.mouseHeld;
-        public static bool GetKey(KeyCode key) => key == KeyCode.Mouse0 && PlayerLoop.mouseHeld;
+        public static bool GetKeyDown(KeyCode key) => key == KeyCode.Mouse0 && PlayerLoop.mouseHeld;
     }
 
     public static class Debug

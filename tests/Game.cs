@@ -34,13 +34,14 @@ public abstract class GameTest : IDisposable
         }
     }
 
-    /// <summary>From the menu (intro skipped by waiting it out) to the race settings, then Start race.</summary>
+    /// <summary>From the menu (intro skipped by waiting it out) to the race settings, then Start race and its fade.</summary>
     protected static void StartRaceFromMenu(params string[] raceSettings)
     {
         Start("Starting Screen");
         Do("wait 0.6", "click StartButton", "wait 0.3", "click CarCreatorNext", "wait 0.3");
         Do(raceSettings);
         Do("click StartRaceButton");
+        WaitUntil(() => Find("Car") != null);
     }
 
     /// <summary>Skips to the green light and launches; returns once the key press is handled.</summary>

@@ -36,6 +36,7 @@ public class GameScreenTests : GameTest
         Do("click CarCreatorNext", "wait 0.3");
         Do(settings);
         Do("set CinematicToggle false", "click StartRaceButton");
+        WaitUntil(() => Active("Car"));
     }
 
     static void Results()
@@ -72,7 +73,6 @@ public class GameScreenTests : GameTest
     public void CarIsBuiltFromTheSavedPartsAndColour()
     {
         StartFromCreator(new[] { "click Body4Item", "click FrontWingTab", "wait 0.6", "click FrontWing3Item", "click WheelsTab", "wait 0.6", "click Wheels2Item", "click ColorTab", "wait 0.6", "click BlueSlot" });
-        WaitUntil(() => Active("Car"));
         List<GameObject> bodies = (List<GameObject>)typeof(CarLoader).GetField("bodyPrefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Get<CarLoader>("Car"));
         new GameObject("FrontWing2").transform.SetParent(bodies[3].transform.Find("FWing"), false);
         Do("wait 0.1");
@@ -249,7 +249,7 @@ public class GameScreenTests : GameTest
         Assert.Equal(racer.reactionTime, Seconds(Text("ReactionTime1")), 3);
         Assert.Equal(racer.raceTime, Seconds(Text("RaceTime1")), 3);
         Assert.Equal(racer.reactionTime + racer.raceTime, Seconds(Text("TotalTime1")), 3);
-        Assert.Equal("Reaction Time", Text("ReactionTime2"));
+        Assert.Equal(Text("ReactionTime1"), Text("ReactionTime2"));
     }
 
     [Fact]
