@@ -42,9 +42,9 @@ public class UI_AfterRaceText : MonoBehaviour
             // banner.
             if (RaceManager.instance.falseStart)
             {
-                peakV.text = "Μέγιστη Ταχύτητα: " + $"<color=#8B0000>" + "0" + "m/s</color>";
-                avgV.text = "Μέση Ταχύτητα: " + $"<color=#8B0000>" + "0" + "m/s</color>";
-                time.text = "Χρόνος Αγώνα: " + $"<color=#8B0000>" + "0" + "s</color>";
+                peakV.text = "Μέγιστη Ταχύτητα: <color=#8B0000>0m/s</color>";
+                avgV.text = "Μέση Ταχύτητα: <color=#8B0000>0m/s</color>";
+                time.text = "Χρόνος Αγώνα: <color=#8B0000>0s</color>";
 
                 falseStartGameObject.SetActive(true);
                 falseStartGameObject.GetComponent<TextMeshProUGUI>().text = "<color=#8B0000>ΑΚΥΡΗ</color> ΕΚΚΙΝΗΣΗ!";
@@ -56,9 +56,9 @@ public class UI_AfterRaceText : MonoBehaviour
                 // running; otherwise the texts keep their scene defaults.
                 if (racer.rb.linearVelocity.sqrMagnitude <= 0.0001f && !racer.rb.raceRunning)
                 {
-                    peakV.text = "Μέγιστη Ταχύτητα: " + $"<color=#8B0000>" + "" + racer.rb.peakVelocity.ToString("F2") + "m/s</color>";
-                    avgV.text = "Μέση Ταχύτητα: " + $"<color=#8B0000>" + "" + racer.rb.averageVelocity.ToString("F2") + "m/s</color>"; ;
-                    time.text = "Χρόνος Αγώνα: " + $"<color=#8B0000>" + "" + racer.rb.raceTime.ToString("F3") + "s</color>"; ;
+                    peakV.text = "Μέγιστη Ταχύτητα: <color=#8B0000>" + racer.rb.peakVelocity.ToString("F2") + "m/s</color>";
+                    avgV.text = "Μέση Ταχύτητα: <color=#8B0000>" + racer.rb.averageVelocity.ToString("F2") + "m/s</color>";
+                    time.text = "Χρόνος Αγώνα: <color=#8B0000>" + racer.rb.raceTime.ToString("F3") + "s</color>";
                 }
             }
 
@@ -78,9 +78,9 @@ public class UI_AfterRaceText : MonoBehaviour
             // Same layout as the Greek branch above, with English texts.
             if (RaceManager.instance.falseStart)
             {
-                peakV.text = "Peak Velocity: " + $"<color=#8B0000>" + "0" + "m/s</color>";
-                avgV.text = "Average Velocity: " + $"<color=#8B0000>" + "0" + "m/s</color>";
-                time.text = "Race Time: " + $"<color=#8B0000>" + "0" + "s</color>";
+                peakV.text = "Peak Velocity: <color=#8B0000>0m/s</color>";
+                avgV.text = "Average Velocity: <color=#8B0000>0m/s</color>";
+                time.text = "Race Time: <color=#8B0000>0s</color>";
 
                 falseStartGameObject.SetActive(true);
                 falseStartGameObject.GetComponent<TextMeshProUGUI>().text = "<color=#8B0000>FALSE</color> START!";
@@ -89,9 +89,9 @@ public class UI_AfterRaceText : MonoBehaviour
             {
                 if (racer.rb.linearVelocity.sqrMagnitude <= 0.0001f && !racer.rb.raceRunning)
                 {
-                    peakV.text = "Peak Velocity: " + $"<color=#8B0000>" + "" + racer.rb.peakVelocity.ToString("F2") + "m/s</color>";
-                    avgV.text = "Average Velocity: " + $"<color=#8B0000>" + "" + racer.rb.averageVelocity.ToString("F2") + "m/s</color>";
-                    time.text = "Race Time: " + $"<color=#8B0000>" + "" + racer.rb.raceTime.ToString("F3") + "s</color>"; ;
+                    peakV.text = "Peak Velocity: <color=#8B0000>" + racer.rb.peakVelocity.ToString("F2") + "m/s</color>";
+                    avgV.text = "Average Velocity: <color=#8B0000>" + racer.rb.averageVelocity.ToString("F2") + "m/s</color>";
+                    time.text = "Race Time: <color=#8B0000>" + racer.rb.raceTime.ToString("F3") + "s</color>";
                 }
             }
         }
