@@ -20,7 +20,7 @@ public class CarEditor : MonoBehaviour
     {
         // The body is re-fetched every frame four levels down the first-child chain, so a car
         // swapped in at runtime is picked up; a hierarchy shallower than this throws here.
-        body = transform.GetChild(0).transform.GetChild(0).transform.GetChild(0).transform.GetChild(0).gameObject;
+        body = transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).gameObject;
 
         if (body != null)
         {

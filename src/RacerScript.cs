@@ -47,7 +47,7 @@ public class RacerScript : MonoBehaviour
 
         // Expects the mesh exactly three first-child levels under body; this throws if the path is
         // missing.
-        body.transform.GetChild(0).transform.GetChild(0).transform.GetChild(0).gameObject.GetComponent<MeshRenderer>().material = RaceSettingsManager.instance.bodyMaterial;
+        body.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<MeshRenderer>().material = RaceSettingsManager.instance.bodyMaterial;
     }
 
     void Update()

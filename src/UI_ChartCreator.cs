@@ -106,7 +106,7 @@ public class UI_ChartCreator : MonoBehaviour
     {
         // The line is centred between the two points, rotated to their angle and stretched to
         // their distance; the prefab's pivot has to be at its centre.
-        GameObject line = Instantiate(linePrefab, (Transform)linesParent);
+        GameObject line = Instantiate(linePrefab, linesParent);
         RectTransform rt = line.GetComponent<RectTransform>();
 
         // Vector from start to end

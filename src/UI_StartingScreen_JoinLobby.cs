@@ -22,7 +22,7 @@ public class UI_StartingScreen_JoinLobby : MonoBehaviour
 
     public void SetupImage(bool _lobbyFound)
     {
-        RectTransform _rectTransform = myImage.gameObject.GetComponent<RectTransform>();
+        RectTransform _rectTransform = myImage.GetComponent<RectTransform>();
         if (_lobbyFound)
         {
             myImage.sprite = checkSprite;

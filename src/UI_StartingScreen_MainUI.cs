@@ -11,12 +11,12 @@ using UnityEngine.UI;
 public class UI_StartingScreen_MainUI : MonoBehaviour
 {
     //get every panel so we can find them
-    GameObject startScreen => transform.GetChild(1).transform.GetChild(0).gameObject;
-    GameObject createLobby => transform.GetChild(1).transform.GetChild(1).gameObject;
-    GameObject joinLobby => transform.GetChild(1).transform.GetChild(2).gameObject;
-    GameObject settings => transform.GetChild(1).transform.GetChild(3).gameObject;
-    GameObject carCreator => transform.GetChild(1).transform.GetChild(4).gameObject;
-    GameObject raceSettings => transform.GetChild(1).transform.GetChild(5).gameObject;
+    GameObject startScreen => transform.GetChild(1).GetChild(0).gameObject;
+    GameObject createLobby => transform.GetChild(1).GetChild(1).gameObject;
+    GameObject joinLobby => transform.GetChild(1).GetChild(2).gameObject;
+    GameObject settings => transform.GetChild(1).GetChild(3).gameObject;
+    GameObject carCreator => transform.GetChild(1).GetChild(4).gameObject;
+    GameObject raceSettings => transform.GetChild(1).GetChild(5).gameObject;
 
     [SerializeField] private GameObject currentOpenMenu;
     [SerializeField] private float fadeTime = 0.1f;
@@ -121,7 +121,7 @@ public class UI_StartingScreen_MainUI : MonoBehaviour
 
     public void StartRace()
     {
-        body = carEditor.body.gameObject.GetComponent<MeshRenderer>();
+        body = carEditor.body.GetComponent<MeshRenderer>();
         // The part renderer must be read before the scene changes, because the car is destroyed on
         // load.
         RaceSettingsManager.instance.SaveValues(temperatureObject, humidityObject, perfectRunObject, amountOfRunsObject, cinematicEntranceObject, body);
