@@ -503,10 +503,10 @@ public class CustomBody : MonoBehaviour
 
         float Tk = ReturnTempInKelvin(roomTemperature);
 
-        float rho_partialRhoV = (Pair_partial) / (RAir * Tk); // partial density of air (kg/m^3)
-        float rho_vapor = (Pv_partial) / (RVapor * Tk); // partial density of vapor (kg/m^3)
+        float rho_air = Pair_partial / (RAir * Tk); // partial density of air (kg/m^3)
+        float rho_vapor = Pv_partial / (RVapor * Tk); // partial density of vapor (kg/m^3)
 
-        float rho_total = rho_partialRhoV + rho_vapor;
+        float rho_total = rho_air + rho_vapor;
         return rho_total;
     }
 
@@ -529,14 +529,14 @@ public class CustomBody : MonoBehaviour
 
     public float ReturnSaturationForCO2Gas(float _temperature) //Returns PA
     {
-        float T = _temperature + 273.15f;
+        float Tk = ReturnTempInKelvin(_temperature);
 
-        float Tc = 304.1282f;
-        float pc = 7.37730e6f;
+        float Tcrit = 304.1282f;
+        float pcrit = 7.37730e6f;
 
         // Reduced-temperature form: t goes to zero at the critical point (304.13 K), where the
-        // result equals the critical pressure pc.
-        float t = 1 - (T / Tc);
+        // result equals the critical pressure pcrit.
+        float t = 1 - (Tk / Tcrit);
 
         // Ewing
 
@@ -550,13 +550,11 @@ public class CustomBody : MonoBehaviour
         float n3 = 2f;
         float n4 = 4f;
 
-        float firstArea = Tc / T;
-        float secondArea = a * Mathf.Pow(t, n1) + b * Mathf.Pow(t, n2) + c * Mathf.Pow(t, n3) + d * Mathf.Pow(t, n4);
-        float finalValue = firstArea * secondArea;
+        float firstFactor = Tcrit / Tk;
+        float secondFactor = a * Mathf.Pow(t, n1) + b * Mathf.Pow(t, n2) + c * Mathf.Pow(t, n3) + d * Mathf.Pow(t, n4);
+        float finalValue = firstFactor * secondFactor;
 
-        float xd = pc * Mathf.Exp(finalValue);
-
-        return xd;
+        return pcrit * Mathf.Exp(finalValue);
     }
 
     /// <summary>
@@ -591,32 +589,30 @@ public class CustomBody : MonoBehaviour
         float TwallC = TcC; //Hope this works, because it says to use the wall temperature but we don't supply that
         float TfC = TroomC;
         float TFilmC = 0.5f * (TwallC + TfC);
-        float TfilmK = TFilmC + 273.15f;
+        float TfilmK = ReturnTempInKelvin(TFilmC);
 
         float[] Temp = new float[10] { 0f, 5f, 10f, 15f, 20f, 25f, 30f, 35f, 40f, 45f };
         float[] kf = new float[10] { 0.02364f, 0.02401f, 0.02439f, 0.02476f, 0.02514f, 0.02551f, 0.02588f, 0.02625f, 0.02662f, 0.02699f };
-        float[] vf = new float[10] { 0.00001818f, 0.0000188f, 0.00001944f, 0.00002009f, 0.00002074f, 0.00002141f, 0.00002208f, 0.00002277f, 0.00002346f, 0.00002416f };
         float[] mf = new float[10] { 0.00001338f, 0.00001382f, 0.00001426f, 0.0000147f, 0.00001516f, 0.00001562f, 0.00001608f, 0.00001655f, 0.00001702f, 0.0000175f };
         float[] Prf = new float[10] { 0.7362f, 0.735f, 0.7336f, 0.7323f, 0.7309f, 0.7296f, 0.7282f, 0.7268f, 0.7255f, 0.7241f };
 
-        float kfLocal = 1 * FindMyNumberInArray(TFilmC, Temp, kf);
-        float vfLocal = FindMyNumberInArray(TFilmC, Temp, vf);
+        float kfLocal = FindMyNumberInArray(TFilmC, Temp, kf);
         float mfLocal = FindMyNumberInArray(TFilmC, Temp, mf);
         float Prfl = FindMyNumberInArray(TFilmC, Temp, Prf);
 
         // Grashof number for a horizontal cylinder, using 1/T_film as the expansion coefficient.
         // It is taken to be zero when the wall temperature equals room temperature.
         float Grd = 1 / TfilmK * Mathf.Abs(TwallC - TfC) * 9.81f * Mathf.Pow((diameterM), 3) / (mfLocal * mfLocal);
-        // The Churchill-Chu correlation gives the Nusselt number; the result is already multiplied
-        // by k/D, so it returns h in W/m2K.
-        float Nud = Mathf.Pow(0.6f + 0.387f * Mathf.Pow(Grd * Prfl, 1f / 6) / Mathf.Pow(1 + Mathf.Pow(0.559f / Prfl, 9f / 16), 8f / 27), 2f) * kfLocal / (diameterM);
+        // The Churchill-Chu correlation gives the Nusselt number; multiplied by k/D it gives h in
+        // W/m2K.
+        float h = Mathf.Pow(0.6f + 0.387f * Mathf.Pow(Grd * Prfl, 1f / 6) / Mathf.Pow(1 + Mathf.Pow(0.559f / Prfl, 9f / 16), 8f / 27), 2f) * kfLocal / (diameterM);
 
-        return Nud;
+        return h;
     }
 
     private float ReturnL(float TcC) //Figure 13-2
     {
-        float[] Tk = new float[26] 
+        float[] temperaturesC = new float[26] 
         {
             -20f, -18f, -16f, -14f, -12f, -10f, -8f, -6f, -4f, -2f, 0f, 2f, 4f, 6f, 8f, 10f, 12f, 14f, 16f, 18f, 20f, 22f, 24f, 26f, 28f, 30f
         };
@@ -631,8 +627,8 @@ public class CustomBody : MonoBehaviour
             436.89f, 436.7f, 436.44f, 436.09f, 435.66f, 435.14f, 434.51f, 433.79f, 432.95f, 431.99f, 430.89f, 429.65f, 428.25f, 426.67f, 424.89f, 422.88f, 420.62f, 418.05f, 415.12f, 411.77f, 407.87f, 403.27f, 397.7f, 390.71f, 381.2f, 365.13f
         };
 
-        float localHl = FindMyNumberInArray(TcC, Tk, Hl);
-        float localHg = FindMyNumberInArray(TcC, Tk, Hg);
+        float localHl = FindMyNumberInArray(TcC, temperaturesC, Hl);
+        float localHg = FindMyNumberInArray(TcC, temperaturesC, Hg);
 
         // Latent heat is the vapour minus liquid enthalpy in kJ/kg, converted to J/kg. At 0 C that
         // is 430.89 - 200 = 230.89 kJ/kg.
@@ -676,7 +672,7 @@ public class CustomBody : MonoBehaviour
 
     private float ReturnLiquidDensityCO2(float TcC)
     {
-        float[] Tk = new float[]
+        float[] temperaturesC = new float[]
         {
             -20f,-19f,-18f,-17f,-16f,-15f,-14f,-13f,-12f,-11f,-10f,-9f,-8f,-7f,-6f,-5f,-4f,-3f,-2f,-1f,0f,
             1f,2f,3f,4f,5f,6f,7f,8f,9f,10f,11f,12f,13f,14f,15f,16f,17f,18f,19f,20f,21f,22f,23f,24f,25f,26f,27f,28f,
@@ -691,12 +687,12 @@ public class CustomBody : MonoBehaviour
             655.3f,629.4f,613.3f,593.3f,583.5f,572.0f,557.7f,537.4f,467.6f
         };
 
-        return FindMyNumberInArray(TcC, Tk, rhoL);
+        return FindMyNumberInArray(TcC, temperaturesC, rhoL);
     }
 
     private float ReturnVaporDensityCO2(float TcC)
     {
-        float[] Tk = new float[]
+        float[] temperaturesC = new float[]
         {
             -20f,-19f,-18f,-17f,-16f,-15f,-14f,-13f,-12f,-11f,-10f,-9f,-8f,-7f,-6f,-5f,-4f,-3f,-2f,-1f,0f,
             1f,2f,3f,4f,5f,6f,7f,8f,9f,10f,11f,12f,13f,14f,15f,16f,17f,18f,19f,20f,21f,22f,23f,24f,25f,26f,27f,28f,
@@ -711,7 +707,7 @@ public class CustomBody : MonoBehaviour
             255.9f,271f,289.1f,312f,326.6f,345.1f,354.3f,365.3f,379.1f,399.2f,467.6f
         };
 
-        return FindMyNumberInArray(TcC, Tk, rhoV);
+        return FindMyNumberInArray(TcC, temperaturesC, rhoV);
     }
 
     private float ReturnGasOnlyTemperature(
@@ -791,9 +787,9 @@ public class CustomBody : MonoBehaviour
             // The floor keeps the denominator from reaching zero when the quality is zero.
             recession = Mathf.Max(recession, 1e-4f);
 
-            float dsLds = ReturnDsLiquidEntropy_dP_CO2(TeC);
+            float dsLdP = ReturnDsLiquidEntropy_dP_CO2(TeC);
 
-            float denom = recession * (vVe - vL0) * dsLds / Mathf.Max(dsvg, 1e-6f);
+            float denom = recession * (vVe - vL0) * dsLdP / Mathf.Max(dsvg, 1e-6f);
 
             if (denom <= 0f || float.IsNaN(denom) || float.IsInfinity(denom))
                 return false;
@@ -828,8 +824,8 @@ public class CustomBody : MonoBehaviour
         float recessionFinal = xFinal < recessionThreshold ? (xFinal / recessionThreshold) : 1f;
         recessionFinal = Mathf.Max(recessionFinal, 1e-4f);
 
-        float dsLdsFinal = ReturnDsLiquidEntropy_dP_CO2(TeFinalC);
-        float finalDenom = recessionFinal * (vVfinal - vL0) * dsLdsFinal / Mathf.Max(dsvgFinal, 1e-6f);
+        float dsLdPFinal = ReturnDsLiquidEntropy_dP_CO2(TeFinalC);
+        float finalDenom = recessionFinal * (vVfinal - vL0) * dsLdPFinal / Mathf.Max(dsvgFinal, 1e-6f);
 
         if (finalDenom <= 0f || float.IsNaN(finalDenom) || float.IsInfinity(finalDenom))
             return false;
@@ -839,11 +835,11 @@ public class CustomBody : MonoBehaviour
         // The effective specific volume blends liquid and vapour by the ramped quality, so the
         // exit velocity is G times the mixture's specific volume.
         float alpha = Mathf.Clamp01(recessionFinal * xFinal);
-        float effectiveVapor = (1f - alpha) * vLfinal + alpha * vVfinal;
+        float effectiveVolume = (1f - alpha) * vLfinal + alpha * vVfinal;
 
         // The mass flow uses the discharge coefficient, but the exit velocity does not.
         mdotOut = Cdis * Ae * finalG;
-        veOut = finalG * effectiveVapor;
+        veOut = finalG * effectiveVolume;
         peOut = p;
 
         if (float.IsNaN(mdotOut) || float.IsInfinity(mdotOut) ||
@@ -946,7 +942,7 @@ public class CustomBody : MonoBehaviour
 
     private float ReturnLiquidEntropyCO2(float TcC)
     {
-        float[] Tk = new float[]
+        float[] temperaturesC = new float[]
         {
             -20f,-19f,-18f,-17f,-16f,-15f,-14f,-13f,-12f,-11f,-10f,-9f,-8f,-7f,-6f,-5f,-4f,-3f,-2f,-1f,0f,
             1f,2f,3f,4f,5f,6f,7f,8f,9f,10f,11f,12f,13f,14f,15f,16f,17f,18f,19f,20f,21f,22f,23f,24f,25f,26f,27f,28f,
@@ -962,7 +958,7 @@ public class CustomBody : MonoBehaviour
         };
 
         // The table is in kJ/kg K and is returned in J/kg K.
-        return 1000f * FindMyNumberInArray(TcC, Tk, sL);
+        return 1000f * FindMyNumberInArray(TcC, temperaturesC, sL);
     }
 
     private float ReturnM(float _temperature) //TEMPS ARE IN CELCIUS FUTURE BODY, NOT KELVIN, REMEMBER THIS
