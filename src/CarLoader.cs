@@ -283,9 +283,9 @@ public class CarLoader : MonoBehaviour
             return;
         }
 
-        Transform colliderTransform = partInstance.transform.Find("Transform");
+        Transform pointTransform = partInstance.transform.Find("Transform");
 
-        if (colliderTransform == null)
+        if (pointTransform == null)
         {
             Destroy(partInstance);
             return;
@@ -293,10 +293,10 @@ public class CarLoader : MonoBehaviour
 
         partInstance.transform.SetParent(mount, false);
 
-        Quaternion invertedColliderRotation = Quaternion.Inverse(colliderTransform.localRotation);
-        Vector3 alignedPosition = -(invertedColliderRotation * colliderTransform.localPosition);
+        Quaternion correctionRotation = Quaternion.Inverse(pointTransform.localRotation);
+        Vector3 alignedPosition = -(correctionRotation * pointTransform.localPosition);
 
-        partInstance.transform.localRotation = invertedColliderRotation;
+        partInstance.transform.localRotation = correctionRotation;
         partInstance.transform.localPosition = alignedPosition;
         partInstance.transform.localScale = Vector3.one;
         partInstance.transform.localRotation *= Quaternion.Euler(extraRotation);

@@ -14,10 +14,10 @@ public class EndObjectScript : MonoBehaviour
         // Get boxcollider
         BoxCollider boxCollider = GetComponent<BoxCollider>();
 
-        Collider[] hitCollider = Physics.OverlapBox(boxCollider.bounds.center, boxCollider.bounds.extents, transform.rotation, whatIsCar);
+        Collider[] hitColliders = Physics.OverlapBox(boxCollider.bounds.center, boxCollider.bounds.extents, transform.rotation, whatIsCar);
 
         // Check any object with RacerScript comp hit it
-        foreach (Collider collider in hitCollider)
+        foreach (Collider collider in hitColliders)
         {
             // Searches parents so that colliders on child objects of the car also count.
             if (collider.GetComponentInParent<RacerScript>() != null)

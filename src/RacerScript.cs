@@ -130,8 +130,8 @@ public class RacerScript : MonoBehaviour
     {
         StartLaunch();
         // The integer Random.Range excludes its upper bound, so one of sounds 1 to 3 is picked.
-        int num = Random.Range(1, 4);
-        audioManager.PlaySFXAndStopOthers(num);
+        int launchSoundIndex = Random.Range(1, 4);
+        audioManager.PlaySFXAndStopOthers(launchSoundIndex);
         JetPS.Play();
     }
 

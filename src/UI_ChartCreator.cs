@@ -45,7 +45,7 @@ public class UI_ChartCreator : MonoBehaviour
             linesParent = dotsParent;
 
         // Time covered by the last interval
-        float lastIntervalPercent = Mathf.Clamp(ChartManager.instance.timeOfLastValue, 0f, sampleInterval);
+        float lastIntervalTime = Mathf.Clamp(ChartManager.instance.timeOfLastValue, 0f, sampleInterval);
 
         Vector2? previousPos = null;
         for (int i = 0; i < values.Count; i++)
@@ -70,7 +70,7 @@ public class UI_ChartCreator : MonoBehaviour
                 else
                 {
                     // Fraction of interval used
-                    float lastFraction = lastIntervalPercent / sampleInterval;
+                    float lastFraction = lastIntervalTime / sampleInterval;
 
                     // X = (index of previous point) + fraction
                     x = startOffset.x + ((i - 1) * xSpacing) + (lastFraction * xSpacing);

@@ -79,13 +79,13 @@ public class UI_StartingScreen_Animation : MonoBehaviour
     /// Counts finished MovePanels runs. The intro calls it twice (in and back out), and the second
     /// completion ends the intro.
     /// </summary>
-    private int count;
+    private int finishedPanelMoves;
 
     [SerializeField] private GameObject audioManager;
 
     void Start()
     {
-        count = 0;
+        finishedPanelMoves = 0;
         // Every element is dereferenced without a null check in several loops, so all eight letter
         // fields must be assigned.
         letters = new LetterMotion[] { N, A, R, Q, T, E, C, H };
@@ -240,15 +240,15 @@ public class UI_StartingScreen_Animation : MonoBehaviour
         // This runs for both the entry and the return move. Only the second call activates audio,
         // flags the parent main UI, and disables this object, which also stops any coroutines it
         // is running.
-        count++;
-        if (count == 2)
+        finishedPanelMoves++;
+        if (finishedPanelMoves == 2)
         {
             // Throws if audioManager is unassigned, or if there is no UI_StartingScreen_MainUI
             // parent, at the very end of the intro.
             audioManager.SetActive(true);
             
-            UI_StartingScreen_MainUI MainUI = GetComponentInParent<UI_StartingScreen_MainUI>();
-            MainUI.introDone = true;
+            UI_StartingScreen_MainUI mainUI = GetComponentInParent<UI_StartingScreen_MainUI>();
+            mainUI.introDone = true;
 
             this.gameObject.SetActive(false);
 

@@ -57,9 +57,7 @@ public class UI_StartingScreen_JoinLobby : MonoBehaviour
     public void SearchForCode()
     {
         // A search always reports a lobby as found.
-        var _lobbyFound = true;
-
-        SetupImage(_lobbyFound);
+        SetupImage(true);
 
     }
 
