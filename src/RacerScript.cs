@@ -17,7 +17,7 @@ public class RacerScript : MonoBehaviour
     public GameObject messagePanel;
     public TMPro.TMP_Text messageText;
 
-    private bool hasFinished = false;
+    private bool startHandled = false;
     public bool greenLightActive = false;
     bool inputEnabled = false;
     private bool raceStarted = false;
@@ -52,7 +52,7 @@ public class RacerScript : MonoBehaviour
 
     void Update()
     {
-        if (hasFinished || !inputEnabled)
+        if (startHandled || !inputEnabled)
         {
             return;
         }
@@ -63,7 +63,7 @@ public class RacerScript : MonoBehaviour
             // globally.
             if (!greenLightActive)
             {
-                hasFinished = true;
+                startHandled = true;
 
                 string message;
 
@@ -87,7 +87,7 @@ public class RacerScript : MonoBehaviour
                 reactionTime = Time.time - greenLightTime;
                 startTime = Time.time;
                 raceStarted = true;
-                hasFinished = true;
+                startHandled = true;
                 notificiationsManager.instance.ShowReactionTime(reactionTime);
             }
         }
